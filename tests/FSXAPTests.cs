@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using FSUIPC;
+using Xunit;
+
+// The tests share one COM3, one FSX.sim and one static FSUIPC connection.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FSXAP_DriverUI.Tests
+{
+    public class FSXAPTests : IDisposable
+    {
+        private readonly Process _panel;
+        private readonly System.Windows.Forms.Timer _closer = new System.Windows.Forms.Timer();
+        private readonly List<String> _boxes = new List<String>();
+        private FSXAP _form;
+
+        public FSXAPTests()
+        {
+            String dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            Directory.SetCurrentDirectory(dir);
+            File.WriteAllBytes("FSX.sim", new byte[65536]);
+            _panel = Process.Start(new ProcessStartInfo("socat", "pty,link=COM3,raw,echo=0 pty,link=DEVICE,raw,echo=0") { UseShellExecute = false });
+            Until(() => File.Exists("COM3") && File.Exists("DEVICE"));
+
+            // Closes each message box as a user would, and keeps its title.
+            _closer.Interval = 100;
+            _closer.Tick += (sender, e) =>
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (box == _form) continue;
+                    _boxes.Add(box.Text);
+                    box.Close();
+                }
+            };
+            _closer.Start();
+        }
+
+        public void Dispose()
+        {
+            _closer.Dispose();
+            if (_form != null) _form.Close();
+            _panel.Kill();
+        }
+
+        private void Start()
+        {
+            _form = new FSXAP();
+            _form.Show();
+        }
+
+        private T Field<T>(String name)
+        {
+            return (T)typeof(FSXAP).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_form);
+        }
+
+        private static Boolean Until(Func<Boolean> done)
+        {
+            DateTime end = DateTime.Now.AddSeconds(5);
+            while (!done() && DateTime.Now < end)
+            {
+                Application.DoEvents();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        private static void WriteSim(int address, int value)
+        {
+            using (FileStream sim = new FileStream("FSX.sim", FileMode.Open))
+            {
+                sim.Position = address;
+                sim.Write(BitConverter.GetBytes(value), 0, 4);
+            }
+        }
+
+        [Fact]
+        public void ShowsTheSimsAPMasterSwitch()
+        {
+            WriteSim(0x07BC, 1);
+            Start();
+            CheckBox ap = Field<CheckBox>("checkBox_AP_Enable");
+            Assert.True(Until(() => ap.Checked));
+
+            WriteSim(0x07BC, 0);
+            Assert.True(Until(() => !ap.Checked));
+        }
+
+        [Fact]
+        public void LosingTheSimShowsTheLostConnection()
+        {
+            Start();
+            File.Delete("FSX.sim");
+            Assert.True(Until(() => _boxes.Count > 0));
+
+            Assert.Equal(new[] { "FSXAP Module" }, _boxes);
+            Assert.False(Field<System.Windows.Forms.Timer>("timer_FSX").Enabled);
+            Assert.Throws<FSUIPCException>(() => FSUIPCConnection.Process());
+        }
+
+        [Fact]
+        public void ClosingReleasesTheSimAndThePort()
+        {
+            Start();
+            SerialPort port = Field<SerialPort>("serialPort1");
+            Assert.True(port.IsOpen);
+
+            _form.Close();
+            Assert.False(port.IsOpen);
+            FSUIPCException ex = Assert.Throws<FSUIPCException>(() => FSUIPCConnection.Process());
+            Assert.Equal(FSUIPCError.FSUIPC_ERR_NOTOPEN, ex.FSUIPCErrorCode);
+        }
+    }
+}
