@@ -83,6 +83,46 @@ namespace FSXAP_DriverUI.Tests
             }
         }
 
+        // Mono never raises DataReceived: raise it as the .NET Framework does once the panel's line is there.
+        private void Receive(String line)
+        {
+            using (FileStream device = new FileStream("DEVICE", FileMode.Open, FileAccess.Write))
+            {
+                byte[] bytes = System.Text.Encoding.ASCII.GetBytes(line + "\n");
+                device.Write(bytes, 0, bytes.Length);
+            }
+            object args = Activator.CreateInstance(typeof(SerialDataReceivedEventArgs), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { SerialData.Chars }, null);
+            typeof(SerialPort).GetMethod("OnDataReceived", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(SerialDataReceivedEventArgs) }, null).Invoke(Field<SerialPort>("serialPort1"), new[] { args });
+        }
+
+        [Fact]
+        public void ShowsThePanelsGreeting()
+        {
+            Start();
+            Receive("[AP] FSXAP panel");
+            Label label = Field<Label>("label_WaitDevice");
+            Assert.True(Until(() => label.Text == "Device found! [AP] FSXAP panel"));
+        }
+
+        [Fact]
+        public void WritesThePanelsSettingsIntoTheSim()
+        {
+            Start();
+            Receive("{\"en\":1,\"hdg\":90,\"spd\":250,\"vsp\":-500,\"alt\":35000}");
+            Assert.True(Until(() => BitConverter.ToInt32(File.ReadAllBytes("FSX.sim"), 0x07D4) != 0));
+            byte[] sim = File.ReadAllBytes("FSX.sim");
+            Assert.Equal(1, BitConverter.ToInt32(sim, 0x07BC));
+            Assert.Equal(16384, BitConverter.ToInt16(sim, 0x07CC));
+            Assert.Equal(250, BitConverter.ToInt16(sim, 0x07E2));
+            Assert.Equal(-500, BitConverter.ToInt16(sim, 0x07F2));
+            Assert.Equal(699138048, BitConverter.ToInt32(sim, 0x07D4));
+
+            Receive("AP off");
+            Receive("{\"en\":0,\"hdg\":");
+            Until(() => false);
+            Assert.Equal(sim, File.ReadAllBytes("FSX.sim"));
+        }
+
         [Fact]
         public void ShowsTheSimsAPMasterSwitch()
         {

@@ -77,7 +77,7 @@ namespace FSXAP_DriverUI
                     autopilot_hdg.Value = (short)(((Int32)o["hdg"]) * 65536 / 360);
                     autopilot_spd.Value = (short)((Int32)o["spd"]);
                     autopilot_vsp.Value = (short)((Int32)o["vsp"]);
-                    autopilot_altitude.Value = (Int32)(((Int32)o["alt"]) * 65536 * 0.3048);
+                    autopilot_altitude.Value = (Int32)(((Int32)o["alt"]) * 65536L * 0.3048);
 
                 }
             }
