@@ -136,6 +136,24 @@ namespace FSXAP_DriverUI.Tests
         }
 
         [Fact]
+        public void ConnectsToTheSimFromTheButton()
+        {
+            File.Delete("FSX.sim");
+            Start();
+            System.Windows.Forms.Timer fsx = Field<System.Windows.Forms.Timer>("timer_FSX");
+            Assert.True(Until(() => !fsx.Enabled));
+            Assert.Equal(new[] { "FSXAP Module", "Error" }, _boxes);
+
+            File.WriteAllBytes("FSX.sim", new byte[65536]);
+            WriteSim(0x07BC, 1);
+            Button button = Field<Button>("butt_connectFSX");
+            button.PerformClick();
+            Assert.False(button.Enabled);
+            CheckBox ap = Field<CheckBox>("checkBox_AP_Enable");
+            Assert.True(Until(() => ap.Checked));
+        }
+
+        [Fact]
         public void LosingTheSimShowsTheLostConnection()
         {
             Start();

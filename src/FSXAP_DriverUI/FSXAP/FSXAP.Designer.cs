@@ -45,6 +45,7 @@ namespace FSXAP_DriverUI
             this.butt_connectFSX.TabIndex = 0;
             this.butt_connectFSX.Text = "Connect to FSX";
             this.butt_connectFSX.UseVisualStyleBackColor = true;
+            this.butt_connectFSX.Click += new System.EventHandler(this.butt_connectFSX_Click);
             // 
             // label_WaitDevice
             // 

@@ -36,6 +36,13 @@ namespace FSXAP_DriverUI
 
         }
 
+        private void butt_connectFSX_Click(object sender, EventArgs e)
+        {
+            openFSUIPC();
+
+            timer_FSX.Enabled = true;
+        }
+
         private void openFSUIPC()
         {
             // Open FSUIPC connection
