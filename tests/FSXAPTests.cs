@@ -119,7 +119,7 @@ namespace FSXAP_DriverUI.Tests
 
             Receive("AP off");
             Receive("{\"en\":0,\"hdg\":");
-            Until(() => false);
+            Until(() => false); // timer_FSX ticks for five seconds
             Assert.Equal(sim, File.ReadAllBytes("FSX.sim"));
         }
 
@@ -162,7 +162,8 @@ namespace FSXAP_DriverUI.Tests
 
             Assert.Equal(new[] { "FSXAP Module" }, _boxes);
             Assert.False(Field<System.Windows.Forms.Timer>("timer_FSX").Enabled);
-            Assert.Throws<FSUIPCException>(() => FSUIPCConnection.Process());
+            FSUIPCException ex = Assert.Throws<FSUIPCException>(() => FSUIPCConnection.Process());
+            Assert.Equal(FSUIPCError.FSUIPC_ERR_NOTOPEN, ex.FSUIPCErrorCode);
         }
 
         [Fact]
