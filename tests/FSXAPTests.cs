@@ -96,6 +96,15 @@ namespace FSXAP_DriverUI.Tests
         }
 
         [Fact]
+        public void StartsWithoutThePanel()
+        {
+            File.Delete("COM3");
+            Start();
+            Assert.True(_form.Visible);
+            Assert.Equal(new[] { "FSXAP Module" }, _boxes);
+        }
+
+        [Fact]
         public void ShowsThePanelsGreeting()
         {
             Start();
@@ -162,6 +171,7 @@ namespace FSXAP_DriverUI.Tests
 
             Assert.Equal(new[] { "FSXAP Module" }, _boxes);
             Assert.False(Field<System.Windows.Forms.Timer>("timer_FSX").Enabled);
+            Assert.True(Field<Button>("butt_connectFSX").Enabled);
             FSUIPCException ex = Assert.Throws<FSUIPCException>(() => FSUIPCConnection.Process());
             Assert.Equal(FSUIPCError.FSUIPC_ERR_NOTOPEN, ex.FSUIPCErrorCode);
         }

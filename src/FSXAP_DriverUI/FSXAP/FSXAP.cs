@@ -31,7 +31,14 @@ namespace FSXAP_DriverUI
             timer_FSX.Enabled = true;
 
             // Connect to commport
-            serialPort1.Open();
+            try
+            {
+                serialPort1.Open();
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message, AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
             serialPort1.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(p_DataReceived);
 
         }
@@ -132,6 +139,7 @@ namespace FSXAP_DriverUI
                 if (ex.FSUIPCErrorCode == FSUIPCError.FSUIPC_ERR_SENDMSG)
                 {
                     FSUIPCConnection.Close();
+                    butt_connectFSX.Enabled = true;
                     MessageBox.Show("The connection to Flight Sim has been lost.", AppTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 }
                 else
