@@ -70,22 +70,22 @@ namespace FSXAP_DriverUI
         {
             try
             {
-                String _journey = serialPort1.ReadLine();
+                String line = serialPort1.ReadLine();
 
-                if (_journey.Substring(0,4).Equals("[AP]"))
+                if (line.Substring(0,4).Equals("[AP]"))
                 {
                     if (_connected == false)
                     {
                         _connected = true;
-                        _deviceName = _journey;
+                        _deviceName = line;
                     }
                 }
                 else
                 {
-                    if (!_journey.Substring(0, 1).Equals("{")) return;
+                    if (!line.Substring(0, 1).Equals("{")) return;
 
                     // Parse JSON 
-                    JObject o = JObject.Parse(_journey);
+                    JObject o = JObject.Parse(line);
 
                     autopilot_enable.Value = (Int32)o["en"] > 0 ? 1 : 0;
                     autopilot_hdg.Value = (short)(((Int32)o["hdg"]) * 65536 / 360);
